@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Dalronor.Tiles
+{
+    /// <summary>
+    /// These strings serve as storage keys. Changing a value loses anything saved under the old
+    /// key.
+    /// </summary>
+    public class TilemapGlobalParmeter
+    {
+        public const string KEY_LASTSCORE_POS = "KEY_LASTSCORE_POS";
+
+        public const string KEY_COLLECT_STATUS = "KEY_COLLECT_STATUS";
+    }
+}

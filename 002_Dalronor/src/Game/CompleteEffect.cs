@@ -1,0 +1,55 @@
+using UnityEngine;
+
+namespace Dalronor.Game
+{
+    /// <summary>
+    /// Self-destroying effect that is removed about Life seconds after Start.
+    /// </summary>
+    public class CompleteEffect : MonoBehaviour
+    {
+        public float Life = 4f;
+
+        private bool m_play;
+        private float m_playStartTime = 0f;
+
+        
+        private static CompleteEffect m_cahce;
+        public static void Play()
+        {
+            // The prefab is loaded once and cached. If the asset is missing the call does nothing,
+            // and the load is retried on the next call.
+            if (m_cahce == null)
+                m_cahce = Resources.Load<CompleteEffect>("Effect/eff_complete");
+            if (m_cahce == null) return;
+
+            var t = GameObject.Instantiate<CompleteEffect>(m_cahce);
+            t.gameObject.SetActive(true);
+        }
+
+        void Start()
+        {
+            m_play = true;
+            m_playStartTime = Time.time;
+        }
+
+        void Update()
+        {
+            if (m_play)
+            {
+                var currTime = Time.time;
+                var diffTime = currTime - m_playStartTime;
+                // Uses scaled Time.time, so a lowered time scale delays removal.
+                if (diffTime > this.Life)
+                {
+                    Destroy();
+                }
+            }
+        }
+
+        public void Destroy()
+        {
+            m_play = false;
+            GameObject.Destroy(this.gameObject);
+        }
+    }
+}

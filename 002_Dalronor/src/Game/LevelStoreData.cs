@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Dalronor.Game
+{
+    public class LevelStoreData : ScriptableObject
+    {
+        public string[] Maps;
+    }
+}
