@@ -5,7 +5,7 @@ using RendalioRes;
 namespace Dalronor.Game
 {
     /// <summary>
-    /// Marks the start cell. It registers the player with GameMgr only in STAND_BY and spawns its
+    /// Marks the start cell. It registers the player with GameMgr only in READY and spawns its
     /// own floor.
     /// </summary>
     public class PlayerBornCell : MonoBehaviour
@@ -17,7 +17,7 @@ namespace Dalronor.Game
         {
             var grid = RSUnitySingleton<GameMgr>.Instance.GetMap();
             Vector3Int cell = grid.WorldToCell(transform.position);
-            if (RSUnitySingleton<GameMgr>.Instance.State == GameMgr.Sate.STAND_BY)
+            if (RSUnitySingleton<GameMgr>.Instance.State == GameMgr.MissionState.READY)
             {
                 RSUnitySingleton<GameMgr>.Instance.RegisterPlayer(cell);
             }

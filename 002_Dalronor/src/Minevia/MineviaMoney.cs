@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Tilemaps;
 using RendalioRes;
-using Extend;
 
 namespace Minevia
 {
@@ -33,6 +32,7 @@ namespace Minevia
                 v.y = UnityEngine.Random.Range(bounds.yMin, bounds.yMax + 1);
                 if (!points.Contains(v))
                 {
+                    points.Add(v);
                     num++;
                 }
             }

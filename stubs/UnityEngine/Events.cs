@@ -1,0 +1,39 @@
+// Stand-in for UnityEngine.Events: events with runtime listeners, called in the order added.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase { }
+
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> m_calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { m_calls.Add(call); }
+
+        public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
+
+        public void Invoke()
+        {
+            foreach (var call in m_calls.ToArray()) call();
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
+
+        public void RemoveListener(UnityAction<T0> call) { m_calls.Remove(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in m_calls.ToArray()) call(arg0);
+        }
+    }
+}
