@@ -25,6 +25,7 @@ namespace Dalronor.Tests
             Assert.Equal(Cell(-1, -1), PlayerCell);
             Assert.NotNull(Object.FindObjectOfType<UIPanelGuide>());
             Assert.Empty(Effects("opening_0"));
+            Assert.Equal(new[] { "game_bottom_ad" }, Polymer.PolyBaseApi.Banners);
             Assert.Equal(1, Logged("[Bugly] InitWithAppId"));
             Assert.Equal(1, Logged("[Purchasing] initialized: p_remove_ads"));
             Assert.Same(Camera.main, InputController.Instance.GetComponentInChildren<Canvas>().worldCamera);

@@ -43,6 +43,12 @@ namespace UnityEngine
         {
             s_mouseUpFrame = PlayerLoop.s_frame + 1;
         }
+
+        internal static void Reset()
+        {
+            touchCount = 0;
+            s_mouseUpFrame = -1;
+        }
     }
 
     public static class Handheld

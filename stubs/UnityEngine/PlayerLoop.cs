@@ -75,7 +75,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_scheduled.Clear();
             s_frame = 0;
-            Input.touchCount = 0;
+            Input.Reset();
             Handheld.VibrateCount = 0;
             Application.platform = Application.s_machinePlatform;
             DG.Tweening.DOTween.s_tweens.Clear();
