@@ -22,8 +22,7 @@ namespace Polymer
     {
         public enum PlaformType
         {
-            OfficeWebSite,
-            GooglePlay
+            OfficeWebSite
         }
 
         public const float AdSeconds = 2f;

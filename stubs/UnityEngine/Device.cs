@@ -17,8 +17,6 @@ namespace UnityEngine
         /// </summary>
         public static float time { get { return (float)(PlayerLoop.s_frame / 60.0); } }
 
-        public static int frameCount { get { return PlayerLoop.s_frame; } }
-
         public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
     }
 
