@@ -81,7 +81,7 @@ namespace UnityEngine
             {
                 if (!go || !go.activeInHierarchy) continue;
                 if (go is T t) found.Add(t);
-                found.AddRange(go.m_components.OfType<T>().Where(c => c));
+                found.AddRange(go.m_components.OfType<T>());
             }
             return found.ToArray();
         }

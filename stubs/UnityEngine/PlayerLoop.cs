@@ -266,7 +266,7 @@ namespace UnityEngine
             return go;
         }
 
-        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
             for (var t = type; t != null && t != typeof(Object); t = t.BaseType)
             {

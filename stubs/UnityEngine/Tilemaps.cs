@@ -120,8 +120,11 @@ namespace UnityEngine.Tilemaps
         [SerializeField]
         private Dictionary<Vector3Int, TileBase> m_tiles = new Dictionary<Vector3Int, TileBase>();
         private readonly Dictionary<Vector3Int, TileData> m_data = new Dictionary<Vector3Int, TileData>();
+        private readonly ITilemap m_view;
 
         public Vector3 tileAnchor = new Vector3(0.5f, 0.5f, 0);
+
+        public Tilemap() { m_view = new ITilemap(this); }
 
         #region Cells
         private Vector3 CellSize
@@ -193,12 +196,11 @@ namespace UnityEngine.Tilemaps
         /// </summary>
         public void RefreshAllTiles()
         {
-            var view = new ITilemap(this);
             m_data.Clear();
             foreach (var pair in m_tiles.ToArray())
             {
                 var data = new TileData();
-                pair.Value.GetTileData(pair.Key, view, ref data);
+                pair.Value.GetTileData(pair.Key, m_view, ref data);
                 m_data[pair.Key] = data;
             }
         }
@@ -206,7 +208,6 @@ namespace UnityEngine.Tilemaps
         void Start()
         {
             RefreshAllTiles();
-            var view = new ITilemap(this);
             foreach (var pair in m_tiles.ToArray())
             {
                 GameObject go = null;
@@ -217,7 +218,7 @@ namespace UnityEngine.Tilemaps
                     go.transform.SetParent(transform);
                     go.transform.position = CellToWorld(pair.Key);
                 }
-                pair.Value.StartUp(pair.Key, view, go);
+                pair.Value.StartUp(pair.Key, m_view, go);
             }
         }
         #endregion
