@@ -19,8 +19,9 @@ namespace Dalronor.Tests
         [Fact]
         public void CreatePathsDrawsThatManyDifferentPointsWithinTheBounds()
         {
-            Assert.NotNull(MineviaMoney.CreatePaths(Cell(0, 0), Bounds, 6, out var points));
+            var paths = MineviaMoney.CreatePaths(Cell(0, 0), Bounds, 6, out var points);
             Assert.Equal(6, points.Count);
+            Assert.True(paths.SetEquals(points));
             Assert.All(points, p => Assert.True(p.x >= 1 && p.x <= 4 && p.y >= 2 && p.y <= 4));
         }
 

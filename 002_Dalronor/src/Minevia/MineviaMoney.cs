@@ -33,6 +33,7 @@ namespace Minevia
                 if (!points.Contains(v))
                 {
                     points.Add(v);
+                    paths.Add(v);
                     num++;
                 }
             }
