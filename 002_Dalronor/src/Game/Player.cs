@@ -435,6 +435,7 @@ namespace Dalronor.Game
                         eff_scale.y = -1;
                         break;
 
+                    case InputController.Direction.LEFT:
                     case InputController.Direction.RIGHT:
                         m_trailingEff.Actor.sortingOrder = this.Actor.sortingOrder - 1;
                         break;
