@@ -22,6 +22,11 @@ namespace Dalronor.Game
             RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionStartHandler += OnMissionStart;
         }
 
+        void OnDestroy()
+        {
+            RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionStartHandler -= OnMissionStart;
+        }
+
         void OnMissionStart()
         {
             var grid = RendalioRes.RSUnitySingleton<GameMgr>.Instance.GetMap();

@@ -24,6 +24,13 @@ namespace Dalronor.UI
             RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionCompleteFinishedHandler += OnMissionCompleteFinished;
         }
 
+        void OnDestroy()
+        {
+            RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionStartHandler -= OnMissionStart;
+            RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionCompleteHandler -= OnMissionComplete;
+            RendalioRes.RSUnitySingleton<GameMgr>.Instance.MissionCompleteFinishedHandler -= OnMissionCompleteFinished;
+        }
+
         void OnMissionStart()
         {
             Complete.gameObject.SetActive(false);

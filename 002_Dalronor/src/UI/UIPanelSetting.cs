@@ -81,6 +81,11 @@ namespace Dalronor.UI
 
         }
 
+        void OnDestroy()
+        {
+            RSUnitySingleton<GameMgr>.Instance.GmModeChangeHandler -= OnGmModeChange;
+        }
+
         void OnClickJumpLevel()
         {
             int value;
