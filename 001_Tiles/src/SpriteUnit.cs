@@ -38,14 +38,15 @@ public class SpriteUnit : MonoBehaviour
             PreloadAnim();
         }
 
-        // On a miss, the out parameter resets m_playIndex to 0 and m_play keeps its previous
-        // value.
-        if (!m_animNameDict.TryGetValue(name, out m_playIndex))
+        // On a miss, the current clip and m_play are kept.
+        int index;
+        if (!m_animNameDict.TryGetValue(name, out index))
         {
             Debug.LogWarningFormat("[SpriteUnit] PlayAnim() - clip not found: {0}", name);
             return;
         }
 
+        m_playIndex = index;
         m_play = true;
         m_playStartTime = Time.time;
         m_playDelay = delay;
