@@ -134,9 +134,9 @@ public class SpriteEffect : MonoBehaviour
 
         int count = Mathf.FloorToInt(deltaTime * Speed);
 
-        // A non-looping effect ends as soon as the last frame is reached. With Speed 10 and 5
-        // frames, it ends at 0.4s.
-        if (!Loop && count >= Frames.Length - 1)
+        // A non-looping effect ends once the last frame has been shown for its time. With Speed
+        // 10 and 5 frames, it ends at 0.5s.
+        if (!Loop && count >= Frames.Length)
         {
             Actor.sprite = Frames[Frames.Length - 1];
 
