@@ -13,16 +13,16 @@ namespace Dalronor.Game
         private float m_playStartTime = 0f;
 
         
-        private static CompleteEffect m_cahce;
+        private static CompleteEffect m_cache;
         public static void Play()
         {
             // The prefab is loaded once and cached. If the asset is missing the call does nothing,
             // and the load is retried on the next call.
-            if (m_cahce == null)
-                m_cahce = Resources.Load<CompleteEffect>("Effect/eff_complete");
-            if (m_cahce == null) return;
+            if (m_cache == null)
+                m_cache = Resources.Load<CompleteEffect>("Effect/eff_complete");
+            if (m_cache == null) return;
 
-            var t = GameObject.Instantiate<CompleteEffect>(m_cahce);
+            var t = GameObject.Instantiate<CompleteEffect>(m_cache);
             t.gameObject.SetActive(true);
         }
 

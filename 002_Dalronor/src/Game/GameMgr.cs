@@ -30,7 +30,7 @@ namespace Dalronor.Game
             END
         }
 
-        public delegate void MssionStartDelegate();
+        public delegate void MissionStartDelegate();
 
         public delegate void MissionCompleteDelegate(Vector3Int lastCell);
 
@@ -85,7 +85,7 @@ namespace Dalronor.Game
             }
         }
 
-        public MssionStartDelegate MissionStartHandler;
+        public MissionStartDelegate MissionStartHandler;
         public MissionCompleteDelegate MissionCompleteHandler;
         public MissionFinishedDelegate MissionCompleteFinishedHandler;
         public MissionResetDelegate MissionResetHandler;

@@ -19,7 +19,7 @@ namespace Dalronor.UI
         /// Remembers that skip was requested even while reward ads are off, so a later RewardEnable
         /// change can still show it.
         /// </summary>
-        bool m_showSkipShow;
+        bool m_skipRequested;
         bool m_missionStart;
         float m_missionStartTime;
         float m_skipShowDelay = 6.0f;
@@ -56,7 +56,7 @@ namespace Dalronor.UI
         {
             // Reward becoming available shows skip only if it was already requested; any disable
             // always hides it.
-            if (enable && m_showSkipShow)
+            if (enable && m_skipRequested)
             {
                 ShowSkip();
             }
@@ -68,7 +68,7 @@ namespace Dalronor.UI
 
         public void ShowSkip()
         {
-            m_showSkipShow = true;
+            m_skipRequested = true;
 
             if (!RSSingleton<SdkMgr>.Instance.RewardEnable) return;
             Skip.gameObject.SetActive(true);
@@ -84,7 +84,7 @@ namespace Dalronor.UI
 
         public void HideSkip()
         {
-            m_showSkipShow = false;
+            m_skipRequested = false;
             Skip.gameObject.SetActive(false);
             m_skipShakeRotationTweener?.Kill();
             m_skipShakeRotationTweener = null;

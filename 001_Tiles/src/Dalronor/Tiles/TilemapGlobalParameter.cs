@@ -6,7 +6,7 @@ namespace Dalronor.Tiles
     /// These strings serve as storage keys. Changing a value loses anything saved under the old
     /// key.
     /// </summary>
-    public class TilemapGlobalParmeter
+    public class TilemapGlobalParameter
     {
         public const string KEY_LASTSCORE_POS = "KEY_LASTSCORE_POS";
 
