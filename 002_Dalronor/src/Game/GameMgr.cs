@@ -174,11 +174,11 @@ namespace Dalronor.Game
         /// <summary>
         /// 載入遊戲關卡.
         /// </summary>
-        /// <param name="l"></param>
-        public void LoadLevel(int l, int realLevel = -1)
+        /// <param name="level"></param>
+        public void LoadLevel(int level, int realLevel = -1)
         {
             string mapId;
-            if (l >= LevelData.Maps.Length)
+            if (level >= LevelData.Maps.Length)
             {
                 if (realLevel < 0)
                 {
@@ -195,12 +195,12 @@ namespace Dalronor.Game
             }
             else
             {
-                mapId = LevelData.Maps[l];
+                mapId = LevelData.Maps[level];
             }
 
-            Debug.Log("LoadLevel: " + l);
+            Debug.Log("LoadLevel: " + level);
             SetMap(LoadMap(mapId));
-            Level = l;
+            Level = level;
             PlayerPrefs.SetInt("key_level", Level);
         }
 

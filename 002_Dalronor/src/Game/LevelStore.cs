@@ -11,14 +11,14 @@ namespace Dalronor.Game
         public static LevelStoreData RefreshMapList(bool serialize = true)
         {
             var list = Resources.LoadAll<Tilemap>("Maps/");
-            List<string> pathSet = new List<string>();
+            List<string> mapNames = new List<string>();
             for (int i = 0; i < list.Length; i++)
             {
-                pathSet.Add(list[i].name);
+                mapNames.Add(list[i].name);
             }
 
             LevelStoreData asset = ScriptableObject.CreateInstance<LevelStoreData>();
-            asset.Maps = pathSet.ToArray();
+            asset.Maps = mapNames.ToArray();
             return asset;
         }
     }

@@ -419,7 +419,7 @@ namespace Dalronor.Game
                     return;
                 }
                     
-                var eff_scale = new Vector3(1, 1, 1);
+                var effScale = new Vector3(1, 1, 1);
                 switch(m_curFace)
                 {
                     case InputController.Direction.NONE:
@@ -432,7 +432,7 @@ namespace Dalronor.Game
 
                     case InputController.Direction.DOWN:
                         m_trailingEff.Actor.sortingOrder = this.Actor.sortingOrder - 1;
-                        eff_scale.y = -1;
+                        effScale.y = -1;
                         break;
 
                     case InputController.Direction.LEFT:
@@ -442,12 +442,12 @@ namespace Dalronor.Game
                 }
                 m_trailingEff.transform.SetParent(this.transform);
                 m_trailingEff.transform.localPosition = Vector3.zero;
-                m_trailingEff.transform.localScale = eff_scale;
+                m_trailingEff.transform.localScale = effScale;
             }
             RSUnitySingleton<GameMgr>.Instance.Collect(cell);
         }
 
-        void GmCheatCodeUpdate(InputController.Direction op)
+        void GmCheatCodeUpdate(InputController.Direction dir)
         {
             // Once GM mode is on, input is no longer matched against the sequence.
             if (RSUnitySingleton<GameMgr>.Instance.GmMode == true)
@@ -457,7 +457,7 @@ namespace Dalronor.Game
             {
                 // A mismatch resets to the start without testing this input as the sequence's
                 // first step.
-                if(op != m_gmCheatCode[m_gmCheatCodeIdx++])
+                if(dir != m_gmCheatCode[m_gmCheatCodeIdx++])
                 {
                     m_gmCheatCodeIdx = 0;
                 }

@@ -87,10 +87,10 @@ namespace Minevia
                     while (length == 0);
                 }
 
-                List<Vector3Int> pls = GetPaths(curPoint, x, length);
-                for (int j = 0; j < pls.Count; ++j)
+                List<Vector3Int> segment = GetPaths(curPoint, x, length);
+                for (int j = 0; j < segment.Count; ++j)
                 {
-                    paths.Add(pls[j]);
+                    paths.Add(segment[j]);
                 }
 
                 if (x) curPoint.x += length;
@@ -109,19 +109,19 @@ namespace Minevia
         /// </summary>
         private static List<Vector3Int> GetPaths(Vector3Int src, bool x, int length)
         {
-            List<Vector3Int> ls = new List<Vector3Int>();
+            List<Vector3Int> cells = new List<Vector3Int>();
             int dir = length > 0 ? 1 : -1;
             for (int i = 1; i <= Mathf.Abs(length); ++i)
             {
-                Vector3Int vv = src;
-                int l = i * dir;
-                if (x) vv.x += l;
-                else vv.y += l;
+                Vector3Int cell = src;
+                int offset = i * dir;
+                if (x) cell.x += offset;
+                else cell.y += offset;
 
-                ls.Add(vv);
+                cells.Add(cell);
             }
 
-            return ls;
+            return cells;
         }
     }
 }

@@ -116,17 +116,17 @@ namespace Dalronor.UI
             RSUnitySingleton<SoundMgr>.Instance.PlaySFX(SoundMgr.SoundType.Button_Generic);
         }
 
-        void OnToggleChangeSFX(bool arg0)
+        void OnToggleChangeSFX(bool isOn)
         {
-            ImgSFX.sprite = (arg0 ? SFX_ON : SFX_OFF);
-            RSSingleton<SettingMgr>.Instance.SFX = arg0;
+            ImgSFX.sprite = (isOn ? SFX_ON : SFX_OFF);
+            RSSingleton<SettingMgr>.Instance.SFX = isOn;
             OnClickSettingToggle();
         }
 
-        void OnToggleChangeVibrate(bool arg0)
+        void OnToggleChangeVibrate(bool isOn)
         {
-            ImgVibrate.sprite = (arg0 ? VIBRATE_ON : VIBRATE_OFF);
-            RSSingleton<SettingMgr>.Instance.Vibrate = arg0;
+            ImgVibrate.sprite = (isOn ? VIBRATE_ON : VIBRATE_OFF);
+            RSSingleton<SettingMgr>.Instance.Vibrate = isOn;
             OnClickSettingToggle();
         }
 
