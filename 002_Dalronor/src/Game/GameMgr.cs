@@ -304,10 +304,10 @@ namespace Dalronor.Game
             {
                 if (m_scoreMap.GetTile<ScoreFloorTile>(cell) != null)
                 {
-                    m_info.SetPositionProperty(cell, "KEY_COLLECT_STATUS", 0);
+                    m_info.SetPositionProperty(cell, TilemapGlobalParameter.KEY_COLLECT_STATUS, (int)CollectStatus.NORMAL);
                 }
             }
-            m_info.SetPositionProperty(m_playerBornPos, "KEY_COLLECT_STATUS", 0);
+            m_info.SetPositionProperty(m_playerBornPos, TilemapGlobalParameter.KEY_COLLECT_STATUS, (int)CollectStatus.NORMAL);
             Reset();
             m_scoreMap = map;
             m_scoreMap.RefreshAllTiles();
@@ -411,7 +411,7 @@ namespace Dalronor.Game
         {
             if (m_scoreCollected.Contains(pos) || !m_scoreSet.Contains(pos)) { return; }
             m_scoreCollected.Add(pos);
-            m_info.SetPositionProperty(pos, "KEY_COLLECT_STATUS", (int)CollectStatus.COLLECTED);
+            m_info.SetPositionProperty(pos, TilemapGlobalParameter.KEY_COLLECT_STATUS, (int)CollectStatus.COLLECTED);
             ScoreObject obj;
             if (m_scoreObjs.TryGetValue(pos, out obj))
             {
@@ -449,7 +449,7 @@ namespace Dalronor.Game
         private void _OnMissionComplete(Vector3Int pos)
         {
             LastScore = pos;
-            m_info.SetPositionProperty(pos, "KEY_LASTSCORE_POS", pos);
+            m_info.SetPositionProperty(pos, TilemapGlobalParameter.KEY_LASTSCORE_POS, pos);
             m_completeStartTime = Time.time;
             State = MissionState.COMPLETE;
 
@@ -457,7 +457,7 @@ namespace Dalronor.Game
             {
                 item.Value.Exit();
             }
-            m_info.SetPositionProperty(m_playerBornPos, "KEY_COLLECT_STATUS", (int)CollectStatus.END);
+            m_info.SetPositionProperty(m_playerBornPos, TilemapGlobalParameter.KEY_COLLECT_STATUS, (int)CollectStatus.END);
             MissionCompleteHandler?.Invoke(pos);
 
             if(SettingMgr.Instance.Vibrate)

@@ -245,7 +245,7 @@ namespace Dalronor.Game
                     Anim.Play(m_animIdle);
 
                     // Spawn effect
-                    var objScale = new Vector3(1, 1, 1);
+                    var objScale = Vector3.one;
                     var eff = SpriteEffect.Create(m_hitDirtyEffPath);
                     switch(m_curFace)
                     {
@@ -419,7 +419,7 @@ namespace Dalronor.Game
                     return;
                 }
                     
-                var effScale = new Vector3(1, 1, 1);
+                var effScale = Vector3.one;
                 switch(m_curFace)
                 {
                     case InputController.Direction.NONE:
