@@ -120,13 +120,12 @@ public class SpriteEffect : MonoBehaviour
             return;
         }
 
-        float time = Time.time;
         // A negative delay is clamped to zero and written back to the field.
         if (Delay < 0)
         {
             Delay = 0;
         }
-        float deltaTime = time - m_playStartTime - Delay;
+        float deltaTime = Time.time - m_playStartTime - Delay;
         if (deltaTime < 0)
         {
             return;

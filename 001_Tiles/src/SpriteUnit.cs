@@ -120,8 +120,7 @@ public class SpriteUnit : MonoBehaviour
             return;
         }
 
-        float time = Time.time;
-        float deltaTime = time - m_playStartTime - m_playDelay;
+        float deltaTime = Time.time - m_playStartTime - m_playDelay;
         if (deltaTime < 0)
         {
             return;

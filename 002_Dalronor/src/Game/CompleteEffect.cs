@@ -22,8 +22,7 @@ namespace Dalronor.Game
                 m_cache = Resources.Load<CompleteEffect>("Effect/eff_complete");
             if (m_cache == null) return;
 
-            var t = GameObject.Instantiate<CompleteEffect>(m_cache);
-            t.gameObject.SetActive(true);
+            GameObject.Instantiate(m_cache).gameObject.SetActive(true);
         }
 
         void Start()
@@ -36,10 +35,8 @@ namespace Dalronor.Game
         {
             if (m_play)
             {
-                var currTime = Time.time;
-                var diffTime = currTime - m_playStartTime;
                 // Uses scaled Time.time, so a lowered time scale delays removal.
-                if (diffTime > this.Life)
+                if (Time.time - m_playStartTime > this.Life)
                 {
                     Destroy();
                 }

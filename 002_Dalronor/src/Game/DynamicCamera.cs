@@ -69,7 +69,7 @@ namespace Dalronor.Game
 
             if(offset > 0)
             {
-                m_cam.orthographicSize = 5f + ((float)offset / 2f);
+                m_cam.orthographicSize = 5f + offset / 2f;
             }
             else
             {

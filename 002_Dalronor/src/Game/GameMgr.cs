@@ -342,8 +342,7 @@ namespace Dalronor.Game
         /// <returns></returns>
         private Player LoadPlayer()
         {
-            Player obj = Instantiate(Resources.Load<Player>("Player/player_01"));
-            return obj;
+            return Instantiate(Resources.Load<Player>("Player/player_01"));
         }
 
         /// <summary>
@@ -352,8 +351,7 @@ namespace Dalronor.Game
         /// <returns></returns>
         private ScoreObject LoadScoreObject()
         {
-            ScoreObject obj = Instantiate(Resources.Load<ScoreObject>("Score/score_01"));
-            return obj;
+            return Instantiate(Resources.Load<ScoreObject>("Score/score_01"));
         }
 
         /// <summary>
@@ -475,8 +473,7 @@ namespace Dalronor.Game
         /// </summary>
         private void Update()
         {
-            float ct = Time.time;
-            if (State == MissionState.COMPLETE && ct - m_completeStartTime >= m_completeDelay)
+            if (State == MissionState.COMPLETE && Time.time - m_completeStartTime >= m_completeDelay)
             {
                 State = MissionState.COMPLETE_FINISHED;
                 MissionCompleteFinishedHandler?.Invoke();

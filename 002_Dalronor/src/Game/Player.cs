@@ -285,8 +285,7 @@ namespace Dalronor.Game
         private Vector3Int GetCellPos()
         {
             var grid = RSUnitySingleton<GameMgr>.Instance.GetMap();
-            var cell = grid.WorldToCell(transform.position);
-            return cell;
+            return grid.WorldToCell(transform.position);
         }
 
         /// <summary>

@@ -27,14 +27,12 @@ namespace Dalronor.Game
             Floor.transform.SetParent(this.transform);
             Floor.transform.localPosition = Vector3.zero;
 
-            var gm = RSUnitySingleton<GameMgr>.Instance;
-            gm.MissionCompleteHandler += OnMissionComplete;
+            RSUnitySingleton<GameMgr>.Instance.MissionCompleteHandler += OnMissionComplete;
         }
 
         void OnDestroy()
         {
-            var gm = RSUnitySingleton<GameMgr>.Instance;
-            gm.MissionCompleteHandler -= OnMissionComplete;
+            RSUnitySingleton<GameMgr>.Instance.MissionCompleteHandler -= OnMissionComplete;
         }
 
         void OnMissionComplete(Vector3Int lastCell)

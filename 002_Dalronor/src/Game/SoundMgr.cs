@@ -43,8 +43,7 @@ namespace Dalronor.Game
         public void Init()
         {
             m_source = gameObject.AddComponent<AudioSource>();
-            string sAssetPath = "Sound/store";
-            m_store = Resources.Load<SoundStore>(sAssetPath);
+            m_store = Resources.Load<SoundStore>("Sound/store");
         }
 
         public void SetSfxEnable(bool enable)

@@ -89,8 +89,7 @@ namespace Dalronor.UI
         void OnClickJumpLevel()
         {
             int value;
-            bool parsed = int.TryParse(this.TxtJumpLevel.text, out value);
-            if (!parsed) return;
+            if (!int.TryParse(this.TxtJumpLevel.text, out value)) return;
             if (value == 0) return;
 
             // The typed level is 1-based and its sign is ignored. For example, "3" or "-3" loads
