@@ -242,7 +242,6 @@ namespace Dalronor.Game
             m_scoreCollected.Clear();
             m_scoreObjs.Clear();
             m_player = null;
-            State = MissionState.READY;
             MissionResetHandler?.Invoke();
         }
 
